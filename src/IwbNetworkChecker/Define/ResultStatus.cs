@@ -1,0 +1,10 @@
+namespace Garnovo.IwbNetworkChecker.Define
+{
+    public enum ResultStatus : int
+    {
+        Fine,
+        Good,
+        Soso,
+        Bad,
+    }
+}
