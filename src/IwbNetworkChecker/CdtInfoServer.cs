@@ -122,9 +122,9 @@ namespace Garnovo.IwbNetworkChecker {
                 }
                 _report.ReceiveRequest(PortName, (int)size);
                 _logger.Debug(" GET DOWNLOAD option(size) : " + size);
-                if (size == Define.TERMINATION_CODE) {
+                if (size == Define.SizeCode.TERMINATION_CODE) {
                     terminate(Define.JobStatus.Finished);
-                } else if (size == Define.INDICATE_SPEED_CODE) {
+                } else if (size == Define.SizeCode.INDICATE_SPEED_CODE) {
                     uint speed = 0;
                     Regex rgx2 = new Regex("\\&speed=(\\d+)");
                     Match m2 = rgx2.Match(request.Url.ToString());

@@ -56,11 +56,11 @@ namespace Garnovo.IwbNetworkChecker
             NccAppConfig config = new NccAppConfig();
 
             _info_servers = new CdtInfoServer[] {
-                    new CdtInfoServer(_time_out, TargetPort.Http, DataTitle.STR_VERSION,        config.HttpTarget.Number,         (type, result) => { set_progress_stat(type, result); }),
-                    new CdtInfoServer(_time_out, TargetPort.InfoTcp, DataTitle.STR_INFORMATION, config.InformationTarget.Number,  (type, result) => { set_progress_stat(type, result); }),
-                    new CdtInfoServer(_time_out, TargetPort.SendImg, DataTitle.STR_IMG_SEND,    config.ImageSendTarget.Number,    (type, result) => { set_progress_stat(type, result); }),
-                    new CdtInfoServer(_time_out, TargetPort.RecvImg, DataTitle.STR_IMG_RECEIVE, config.ImageReceiveTarget.Number, (type, result) => { set_progress_stat(type, result); }),
-                    new CdtInfoServer(_time_out, TargetPort.PcCtrl,  DataTitle.STR_MESSAGE,     config.MessageTarget.Number,      (type, result) => { set_progress_stat(type, result); }),
+                    new CdtInfoServer(_time_out, TargetPort.Version, DataTitle.STR_VERSION,        config.HttpTarget.Number,         (type, result) => { set_progress_stat(type, result); }),
+                    new CdtInfoServer(_time_out, TargetPort.Information, DataTitle.STR_INFORMATION, config.InformationTarget.Number,  (type, result) => { set_progress_stat(type, result); }),
+                    new CdtInfoServer(_time_out, TargetPort.ImageSend, DataTitle.STR_IMG_SEND,    config.ImageSendTarget.Number,    (type, result) => { set_progress_stat(type, result); }),
+                    new CdtInfoServer(_time_out, TargetPort.ImageReceive, DataTitle.STR_IMG_RECEIVE, config.ImageReceiveTarget.Number, (type, result) => { set_progress_stat(type, result); }),
+                    new CdtInfoServer(_time_out, TargetPort.Message, DataTitle.STR_MESSAGE,     config.MessageTarget.Number,      (type, result) => { set_progress_stat(type, result); }),
                 };
 
             foreach (var info in _info_servers)

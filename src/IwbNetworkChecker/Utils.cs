@@ -83,7 +83,7 @@ namespace Garnovo.IwbNetworkChecker
                 ctrl.Status = con.SessionProgress;
                 ctrl.ServerAddress = con.ServerAddress;
                 ctrl.ClientAddress = con.ClientAddress;
-                if (con.StartRole == ControlRole.Server)
+                if (con.StartRole == Role.Server)
                 {
                     ctrl.ServerProgress = con.ServerProgress;
                     ctrl.ServerProgressMax = con.ProgressMax;

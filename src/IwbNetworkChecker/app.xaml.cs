@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Windows;
 
 using System.Threading;
@@ -20,6 +21,12 @@ namespace Garnovo.IwbNetworkChecker
 
 		private void OnStartup(object sender, StartupEventArgs e)
 		{
+			// ログ出力先（レポート保存時に読み込む）
+			var listener = new ThreadSafeTextWriterTraceListner(System.Environment.GetEnvironmentVariable("TEMP") + @"\iwb_networkchecker.log");
+			listener.Attributes["Encoding"] = "UTF-8";
+			Trace.Listeners.Add(listener);
+			Trace.AutoFlush = true;
+
 			_mutex = new Mutex(false, "8BF6C479-20EE-448C-BEA4-38ABBE1F1A81");
 
 			if (_mutex.WaitOne(0, false) == false) { 

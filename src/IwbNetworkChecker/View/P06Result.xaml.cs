@@ -109,10 +109,10 @@ namespace Garnovo.IwbNetworkChecker.View
                 catch (IOException ex)
                 {
                     IwbMessageBox msg = new IwbMessageBox(
-                        mode: IwbMessageBox.ViewMode.Error,
-                        btn: IwbMessageBox.ButtonMode.OK,
+                        view_mode: IwbMessageBox.ViewMode.Error,
+                        buttun_mode: IwbMessageBox.ButtonMode.OK,
                         title: StringTable.STR_LBL_10_905,
-                        message1: ex.Message);
+                        message: ex.Message);
                     msg.Owner = Application.Current.MainWindow;
                     msg.ShowDialog();
                 }

@@ -12,6 +12,7 @@ namespace Garnovo.Remote.Info
 
     public enum Protocol
     {
+        Undefined = -1,
         Tcp = 0,
         Udp = 1,
         Http = 2
