@@ -100,10 +100,18 @@ namespace IwbNetworkChecker.Tests
             var server = new ConnectionCheckServer(port);
             server.Start();
 
-            using (var client = new TcpClient())
+            for (int i = 0; i < 5; i++)
+            {
+                using (var reset = new TcpClient { LingerState = new LingerOption(true, 0) })
+                {
+                    reset.Connect(IPAddress.Loopback, port);
+                }
+            }
+            using (var client = new TcpClient { ReceiveTimeout = 5000 })
             {
                 client.Connect(IPAddress.Loopback, port);
-                Assert.True(client.Connected);
+                // The server accepts and closes each connection, also after a peer that reset.
+                Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
             }
 
             server.Stop();

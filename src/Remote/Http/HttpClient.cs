@@ -32,7 +32,7 @@ namespace Garnovo.Remote.Http
 
 			try
 			{
-				HttpWebResponse res = (HttpWebResponse)req.GetResponse();
+				using HttpWebResponse res = (HttpWebResponse)req.GetResponse();
 				Stream s = res.GetResponseStream();
 				StreamReader sr = new StreamReader(s);
 				string response = sr.ReadToEnd();

@@ -218,13 +218,14 @@ namespace Garnovo.Remote.Http
         {
             _traceLogger.Debug("[Trace] Enter ReadContext()");
             HttpListenerResponse response = null;
+            HttpListenerContext ctx = null;
 
             lock (_thisObject)
             {
                 try
                 {
                     var listener = ar.AsyncState as HttpListener;
-                    HttpListenerContext ctx = listener.EndGetContext(ar);
+                    ctx = listener.EndGetContext(ar);
                     listener.BeginGetContext(ReadContext, listener);
 
                     HttpListenerRequest request = ctx.Request;
@@ -245,7 +246,12 @@ namespace Garnovo.Remote.Http
                 }
                 catch (HttpListenerException)
                 {
-                    // ignore
+                    // EndGetContext failed while the server still runs: wait for the next request
+                    var listener = ar.AsyncState as HttpListener;
+                    if (ctx == null && listener.IsListening)
+                    {
+                        listener.BeginGetContext(ReadContext, listener);
+                    }
                 }
                 catch (Exception ex)
                 {

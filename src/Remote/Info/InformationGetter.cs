@@ -301,9 +301,9 @@ namespace Garnovo.Remote.Info
                     transports.Add(new Transport(Protocol.Tcp, port));
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                //破棄    
+                _logger.Error(ex);
             }
             _traceLogger.Debug("[Trace] Exit LoadTransports()");
             return transports;

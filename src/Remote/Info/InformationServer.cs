@@ -221,7 +221,7 @@ namespace Garnovo.Remote.Info {
                 //  時間計測ストップ
                 sw.Stop();
                 //  アップロード速度を計算
-                double uploadSpeed = (request.ContentLength64 * 8) / sw.Elapsed.TotalSeconds; // bit per sec
+                double uploadSpeed = (readbyte * 8) / sw.Elapsed.TotalSeconds; // bit per sec
 
                 _logger.Debug("uploadSpeed=" + uploadSpeed + "bps");
 
@@ -236,6 +236,9 @@ namespace Garnovo.Remote.Info {
 
                 //Webサーバから返却
                 output.Close();
+            } else {
+                response.StatusCode = 404;
+                response.Close();
             }
             _traceLogger.Debug("[Trace] Exit DoPost()");
         }

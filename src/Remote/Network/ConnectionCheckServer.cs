@@ -99,8 +99,8 @@ namespace Garnovo.Remote.Network {
         /// </summary>
         private void ProcessTcpConnection(IAsyncResult ar) {
             _traceLogger.Debug("[Trace] Enter ProcessTcpConnection()");
-            // Any exception, including ObjectDisposedException from a listener stopped mid-accept,
-            // is swallowed, and it ends this listener's accept loop because the re-arm is skipped.
+            // ObjectDisposedException, from a listener stopped mid-accept, is swallowed and ends this
+            // listener's accept loop; any other exception is swallowed and the accept is re-armed.
             try {
                 TcpListener tcpListener = ar.AsyncState as TcpListener;
                 // After Stop the listener's socket is unbound or gone, so the callback returns
@@ -122,7 +122,12 @@ namespace Garnovo.Remote.Network {
             } catch (ObjectDisposedException) {
                 // do nothing
             } catch {
-                // do nothing
+                // A failed accept, such as a peer that reset its connection, leaves the listener
+                // running: listen for the next client.
+                TcpListener tcpListener = ar.AsyncState as TcpListener;
+                if (tcpListener.Server != null && tcpListener.Server.IsBound) {
+                    tcpListener.BeginAcceptTcpClient(ProcessTcpConnection, tcpListener);
+                }
             }
             _traceLogger.Debug("[Trace] Exit ProcessTcpConnection()");
         }

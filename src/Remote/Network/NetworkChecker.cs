@@ -181,7 +181,7 @@ namespace Garnovo.Remote.Network
 			System.Threading.Thread.Sleep(100);
 			try
 			{
-				TcpClient client = new TcpClient();
+				using TcpClient client = new TcpClient();
 				client.Connect(IPAddress.Parse(host), port);
 				NetworkStream ns = client.GetStream();
 				ns.ReadTimeout = this.Timeout;
@@ -289,7 +289,7 @@ namespace Garnovo.Remote.Network
 			try {
 				byte[] dummy = Util.GenerateRandomData(size);
 
-				TcpClient client = new TcpClient();
+				using TcpClient client = new TcpClient();
 				client.Connect(IPAddress.Parse(host), port);
 				NetworkStream ns = client.GetStream();
 				ns.ReadTimeout = this.Timeout;
@@ -329,7 +329,7 @@ namespace Garnovo.Remote.Network
 						int readed = reader.Read(buf, 0, Math.Min(buf.Length, recieved));
 						if (readed == 0)
 							throw new IOException("cannot read data from stream");
-						sb.Append(buf);
+						sb.Append(buf, 0, readed);
 						recieved -= readed;
 					}
 					speed = double.Parse(sb.ToString());
