@@ -60,6 +60,7 @@ namespace Garnovo.IwbNetworkChecker {
         OnConnectDelegate _on_connect_delegate;
         bool _time_out = false;
         Timer _timeouter = null;
+        readonly object _timer_lock = new object();
         Report _report = null;
 
         public Define.TargetPort TargetPort { get; set; }
@@ -180,20 +181,24 @@ namespace Garnovo.IwbNetworkChecker {
         }
 
         private void stop_timer() {
-            if (_timeouter != null && _timeouter != null) {
-                _timeouter.Dispose();
-                _timeouter = null;
+            lock (_timer_lock) {
+                if (_timeouter != null && _timeouter != null) {
+                    _timeouter.Dispose();
+                    _timeouter = null;
+                }
             }
         }
 
         private void reset_timer() {
-            stop_timer();
-            if (_time_out) {
-                var conf = new NccAppConfig();
-                _timeouter = new Timer((o) => {
-                    terminate(Define.JobStatus.Failed);
-                    _logger.Info("timeout: " + PortName);
-                }, null, conf.ServerTimeout * 1000, -1);
+            lock (_timer_lock) {
+                stop_timer();
+                if (_time_out) {
+                    var conf = new NccAppConfig();
+                    _timeouter = new Timer((o) => {
+                        terminate(Define.JobStatus.Failed);
+                        _logger.Info("timeout: " + PortName);
+                    }, null, conf.ServerTimeout * 1000, -1);
+                }
             }
         }
         #endregion

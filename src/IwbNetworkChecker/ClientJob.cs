@@ -75,7 +75,7 @@ namespace Garnovo.IwbNetworkChecker {
             _logger.Info("client measure start...");
             if (Address == null) {
                 Status = Define.JobStatus.Failed;
-                RaiseTaskFinishEvent(Define.JobStatus.Finished);
+                RaiseTaskFinishEvent(Define.JobStatus.Failed);
                 return;
             }
 
@@ -357,7 +357,7 @@ namespace Garnovo.IwbNetworkChecker {
             _logger.Debug("[Trace] Enter MeasureDownloadSpeed()");
             Thread.Sleep(100);
             try {
-                var c = new TcpClient();
+                using var c = new TcpClient();
                 c.Connect(IPAddress.Parse(host), port);
                 Stream s = c.GetStream();
                 s.ReadTimeout = (int)_conf.ClientTimeout * _WAITING_TIME;

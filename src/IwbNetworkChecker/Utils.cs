@@ -196,7 +196,7 @@ namespace Garnovo.IwbNetworkChecker
             si.RedirectStandardOutput = true;
             si.UseShellExecute = false;
             si.CreateNoWindow = true;
-            Process p = Process.Start(si);
+            using Process p = Process.Start(si);
             result = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
 

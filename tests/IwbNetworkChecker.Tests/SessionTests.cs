@@ -40,5 +40,17 @@ namespace IwbNetworkChecker.Tests
             Assert.Equal(new bool[5], client.GetConnectStat());
             Assert.False(client.IsSuccessedAll());
         }
+
+        [Fact]
+        public void ClientWithoutAddressFinishesAsFailed()
+        {
+            var client = new ClientJob();
+            JobStatus? finished = null;
+            client.TaskFinished += (s, e) => finished = e.Status;
+            client.Execute();
+
+            Assert.Equal(JobStatus.Failed, client.Status);
+            Assert.Equal(JobStatus.Failed, finished);
+        }
     }
 }

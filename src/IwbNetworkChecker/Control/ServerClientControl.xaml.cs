@@ -369,20 +369,20 @@ namespace Garnovo.IwbNetworkChecker.Control
         public void StartAnimation()
         {
             // The phase animation always starts. The bar that runs depends on which side sends in
-            // this phase: for the Server role, phase one runs the server-to-client bar and phase
-            // two the client-to-server bar, and for the Client role the pairing is reversed. In
-            // P0th and PFin neither branch matches, so both bars keep their current state.
+            // this phase: for either role, phase one runs the server-to-client bar and phase two
+            // the client-to-server bar, the ones SetControlStatus shows. In P0th and PFin neither
+            // branch matches, so both bars keep their current state.
             this._prg_anime.Start();
             // && binds tighter than ||, so each condition reads as two role-and-phase pairs joined
             // by or.
             if (this.StartRole == Define.Role.Server && this.Status == Define.ProcessProgress.P1st ||
-                this.StartRole == Define.Role.Client && this.Status == Define.ProcessProgress.P2nd) {
+                this.StartRole == Define.Role.Client && this.Status == Define.ProcessProgress.P1st) {
                 this._prog_s2c.Start();
                 this._prog_c2s.Stop();
 
             }
             else if (this.StartRole == Define.Role.Server && this.Status == Define.ProcessProgress.P2nd ||
-                     this.StartRole == Define.Role.Client && this.Status == Define.ProcessProgress.P1st) {
+                     this.StartRole == Define.Role.Client && this.Status == Define.ProcessProgress.P2nd) {
                 this._prog_s2c.Stop();
                 this._prog_c2s.Start();
             }

@@ -3,8 +3,9 @@
  * connection view model to the server role at the first progress step, with the first address from
  * Utils.GetIpAddress. On load the page subscribes to the view model's property changes, starts the
  * connection and arms a one-shot timeout timer. The first ServerProgress change cancels the timer,
- * unsubscribes and navigates to the calculation page. If the timer fires first, the connection is
- * stopped as failed and an error dialog is shown.
+ * unsubscribes and navigates to the calculation page. If the timer fires first, the page
+ * unsubscribes, the connection is stopped as failed and an error dialog is shown. Whichever comes
+ * first takes the timer, so the other one does nothing. Leaving the page unsubscribes it too.
  */
 using System;
 using System.Windows;
@@ -59,7 +60,12 @@ namespace Garnovo.IwbNetworkChecker.View {
                     (o) => {
                         Application.Current.Dispatcher.Invoke(new Action(
                             () => {
+                                // server progress came first: the connection goes on
+                                var timer = Interlocked.Exchange(ref _timeouter, null);
+                                if (timer == null) return;
+                                timer.Dispose();
                                 var connectionvm = Utils.GetConnectionVM();
+                                connectionvm.PropertyChanged -= OnReceiveData;
                                 connectionvm.Stop(JobStatus.Failed);
                                 new IwbMessageBox(
                                     IwbMessageBox.ViewMode.Error,
@@ -68,8 +74,6 @@ namespace Garnovo.IwbNetworkChecker.View {
                                     Properties.StringTable.STR_LBL_10_300) {
                                     Owner = Application.Current.MainWindow
                                 }.ShowDialog();
-                                _timeouter.Dispose();
-                                _timeouter = null;
                             }
                         ));
                     },
@@ -85,11 +89,12 @@ namespace Garnovo.IwbNetworkChecker.View {
             var vm = Utils.GetConnectionVM();
             if (vm != null) {
                 if (args.PropertyName == "ServerProgress") {
-                    // dispose the timeout timer
-                    _timeouter.Dispose();
-                    _timeouter = null;
+                    // dispose the timeout timer; null when the timeout came first
+                    var timer = Interlocked.Exchange(ref _timeouter, null);
                     // unsubscribe the event of the changing value of message
                     vm.PropertyChanged -= OnReceiveData;
+                    if (timer == null) return;
+                    timer.Dispose();
                     // page transition
                     Application.Current.Dispatcher.Invoke(new Action(
                         () => {
@@ -97,6 +102,13 @@ namespace Garnovo.IwbNetworkChecker.View {
                         }
                     ));
                 }
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e) {
+            var vm = Utils.GetConnectionVM();
+            if (vm != null) {
+                vm.PropertyChanged -= OnReceiveData;
             }
         }
     }

@@ -1,6 +1,7 @@
 /*
  * Prepares the local machine as the client. On load it records the client role and address in the
- * shared connection view model, sets up the progress control and hooks the Next button. When Next
+ * shared connection view model, sets up the progress control and hooks the Next button, which it
+ * unhooks again when the page is left. When Next
  * is clicked with a valid address, that address is stored as the server address and every
  * configured service port on it is probed. If all ports answer, the page moves to P05Calculate.
  * Otherwise it moves to P06Result with the per-port outcome and shows an error box.
@@ -68,6 +69,17 @@ namespace Garnovo.IwbNetworkChecker.View
 
       // Nextボタンのイベント設定
       Utils.GetNextButton().Click += this.OnNextButton;
+    }
+
+    /// <summary>
+    /// アンロードイベント： Nextボタンのイベントを外す
+    /// </summary>
+    private void OnUnloaded(object sender, RoutedEventArgs e)
+    {
+      Button next = Utils.GetNextButton();
+      if (next != null) {
+        next.Click -= this.OnNextButton;
+      }
     }
 
     /// <summary>

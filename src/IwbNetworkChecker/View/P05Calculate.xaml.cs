@@ -3,7 +3,7 @@
  * starts the test when this computer is the client, and brings the server/client control into its
  * first layout. Each later notification is marshalled to the UI thread, where progress updates
  * refresh the message text, phase changes relayout the control and switch the footer, and the
- * finish phase navigates to the result page.
+ * finish phase navigates to the result page. Leaving the page unhooks the notifications.
  */
 using System;
 using System.ComponentModel;
@@ -52,6 +52,14 @@ namespace Garnovo.IwbNetworkChecker.View
             this._ctrl_sandc.SetControlStatus();
             // アニメーションの開始,
             this._ctrl_sandc.StartAnimation();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            ConnectionViewModel vm = Utils.GetConnectionVM();
+            if (vm != null) {
+                vm.PropertyChanged -= this.OnPropertyChanged;
+            }
         }
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs args)

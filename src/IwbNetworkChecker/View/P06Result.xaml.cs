@@ -65,6 +65,20 @@ namespace Garnovo.IwbNetworkChecker.View
             }
         }
 
+        private void OnUnloaded(Object sender, RoutedEventArgs e)
+        {
+            Button save = Utils.GetSaveReportButton();
+            if (save != null)
+            {
+                save.Click -= OnSaveReport;
+            }
+            Button disp = Utils.GetDispReportButton();
+            if (disp != null)
+            {
+                disp.Click -= OnDispReport;
+            }
+        }
+
         // set display control
         private void set_control_for_result()
         {
@@ -106,7 +120,7 @@ namespace Garnovo.IwbNetworkChecker.View
                         sw.Close();
                     }
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     IwbMessageBox msg = new IwbMessageBox(
                         view_mode: IwbMessageBox.ViewMode.Error,
@@ -175,7 +189,7 @@ namespace Garnovo.IwbNetworkChecker.View
 
         private string get_netstat_string()
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = NETSTAT_PATH;
             process.StartInfo.Arguments = NETSTAT_ARGS;
             process.StartInfo.CreateNoWindow = true;
@@ -188,7 +202,7 @@ namespace Garnovo.IwbNetworkChecker.View
 
         private String get_tasklist_string()
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = TASKLIST_PATH;
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.UseShellExecute = false;

@@ -63,7 +63,10 @@ namespace Garnovo.IwbNetworkChecker.View {
             double max;
             // Runs three trials with a waiting time of 10*1000 and returns only after every trial,
             // so the results are ready for the message below.
-            TryMeasureDownloadSpeed(_ipaddress.IpAddress.ToString(), 80, 3, 10*1000D, out speed, out min, out max);
+            // A failed trial shows NaN instead of the zeros left in the outputs.
+            if (!TryMeasureDownloadSpeed(_ipaddress.IpAddress.ToString(), 80, 3, 10*1000D, out speed, out min, out max)) {
+                speed = min = max = double.NaN;
+            }
             Console.WriteLine(string.Format("[SPEED] average:{0:0.0}, min:{1:0.0}, max:{2:0.0}", speed, min, max));
             MessageBox.Show(string.Format("[SPEED] average:{0:0.0}, min:{1:0.0}, max:{2:0.0}", speed, min, max),
                 "SPEED", MessageBoxButton.OK, MessageBoxImage.Asterisk);

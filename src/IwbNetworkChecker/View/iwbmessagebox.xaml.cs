@@ -153,6 +153,7 @@ namespace Garnovo.IwbNetworkChecker.View
 					this._btn_cancel.Visibility = Visibility.Hidden;
 					break;
 				case ButtonMode.Cancel:
+					this._btn_ok.Visibility = Visibility.Hidden;
 					break;
 			}
 		}

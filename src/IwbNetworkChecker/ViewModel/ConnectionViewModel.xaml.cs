@@ -133,12 +133,12 @@ namespace Garnovo.IwbNetworkChecker.ViewModel
         {
             get
             {
-                get_target_role();
-                if (Role.Server == StartRole)
+                Role role = get_target_role();
+                if (Role.Server == role)
                 {
                     return ServerProgress;
                 }
-                else if (Role.Client == StartRole)
+                else if (Role.Client == role)
                 {
                     return ClientProgress;
                 }
@@ -331,7 +331,7 @@ namespace Garnovo.IwbNetworkChecker.ViewModel
             public const string SERVER_ADDRESS = "ServerAddress";
             public const string CLIENT_ADDRESS = "ClientAddress";
             public const string SESSION_PROGRESS = "SessionProgress";
-            public const string ROLE = "Role";
+            public const string ROLE = "StartRole";
             public const string SERVER_PROGRESS = "ServerProgress";
             public const string CLIENT_PROGRESS = "ClientProgress";
             public const string SERVER_SPEED = "ServerSpeed";
