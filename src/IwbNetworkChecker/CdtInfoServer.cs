@@ -114,7 +114,7 @@ namespace Garnovo.IwbNetworkChecker {
             reset_timer();
             Status = Define.JobStatus.Running;
 
-            if (request.Url.AbsolutePath.StartsWith("/iwb/test/download")) {
+            if (request.Url.AbsolutePath.StartsWith(Url.DOWNLOAD)) {
                 uint size = 0;
                 Regex rgx = new Regex("\\?size=(\\d+)");
                 Match m = rgx.Match(request.Url.ToString());

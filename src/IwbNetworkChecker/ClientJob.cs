@@ -366,7 +366,7 @@ namespace Garnovo.IwbNetworkChecker {
                 StreamReader r = new StreamReader(s);
 
                 string req = new StringBuilder()
-                  .Append("GET /iwb/test/download?size=").Append(Define.SizeCode.INDICATE_SPEED_CODE)
+                  .Append("GET ").Append(Remote.Info.Url.DOWNLOAD).Append("?size=").Append(Define.SizeCode.INDICATE_SPEED_CODE)
                   .Append("&speed=").Append((uint)speed)
                   .Append(" HTTP/1.1\r\n").Append("Host: ").Append(host).Append("\r\n\r\n").ToString();
 

@@ -376,7 +376,7 @@ namespace Garnovo.Remote.Info
             }
             HttpClient httpClient = new HttpClient();
             httpClient.Timeout = Timeout;
-            string xml = httpClient.Get("http://" + host + ":" + port + "/iwb/info/information");
+            string xml = httpClient.Get("http://" + host + ":" + port + Url.INFORMATION);
 
             if (xml == null)
             {
@@ -436,7 +436,7 @@ namespace Garnovo.Remote.Info
             }
             HttpClient httpClient = new HttpClient();
             httpClient.Timeout = Timeout;
-            string xml = httpClient.Get("http://" + host + ":" + port + "/iwb/info/license");
+            string xml = httpClient.Get("http://" + host + ":" + port + Url.LICENSE);
 
             if (xml == null)
             {
@@ -493,7 +493,7 @@ namespace Garnovo.Remote.Info
             }
             HttpClient httpClient = new HttpClient();
             httpClient.Timeout = Timeout;
-            string xml = httpClient.Get("http://" + host + ":" + port + "/iwb/info/transports");
+            string xml = httpClient.Get("http://" + host + ":" + port + Url.TRANSPORTS);
 
             if (xml == null)
             {

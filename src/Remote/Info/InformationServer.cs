@@ -130,21 +130,21 @@ namespace Garnovo.Remote.Info {
             _logger.Info(
               "processing HTTP GET - URL : " + request.Url +
               ", RemoteEndPoint : " + request.RemoteEndPoint);
-            if (request.Url.AbsolutePath == "/iwb/info/information") {
+            if (request.Url.AbsolutePath == Url.INFORMATION) {
                 Information information = _getter.GetMyInfo();
                 xInf = information.ToXml();
                 RespondInfo(response, xInf);
-            } else if (request.Url.AbsolutePath == "/iwb/info/license") {
+            } else if (request.Url.AbsolutePath == Url.LICENSE) {
                 License license = _getter.GetMyLicence();
                 xInf = license.ToXml();
                 RespondInfo(response, xInf);
-            } else if (request.Url.AbsolutePath == "/iwb/info/transports") {
+            } else if (request.Url.AbsolutePath == Url.TRANSPORTS) {
                 Transports transport = _getter.GetMyTransports();
                 xInf = transport.ToXml();
                 RespondInfo(response, xInf);
-            } else if (request.Url.AbsolutePath.StartsWith("/iwb/test/delay")) {
+            } else if (request.Url.AbsolutePath.StartsWith(Url.DELAY)) {
                 response.Close();
-            } else if (request.Url.AbsolutePath.StartsWith("/iwb/test/download")) {
+            } else if (request.Url.AbsolutePath.StartsWith(Url.DOWNLOAD)) {
                 Regex rgx = new Regex("\\?size=(\\d+)");
                 Match m = rgx.Match(request.Url.ToString());
                 int size = 0;
@@ -206,7 +206,7 @@ namespace Garnovo.Remote.Info {
             _logger.Info(
               "processing HTTP POST - URL : " + request.Url +
               ", RemoteEndPoint : " + request.RemoteEndPoint);
-            if (request.Url.AbsolutePath == "/iwb/test/upload") {
+            if (request.Url.AbsolutePath == Url.UPLOAD) {
                 var stream = new System.IO.BufferedStream(request.InputStream);
 
                 byte[] buffer = new byte[1000];

@@ -86,7 +86,7 @@ namespace Garnovo.Remote.Network
 				ns.WriteTimeout = Timeout;
 				writer = new StreamWriter(new BufferedStream(ns));
 				reader = new StreamReader(ns);
-				string message = "GET /iwb/test/delay HTTP/1.1\r\n" +
+				string message = "GET " + Url.DELAY + " HTTP/1.1\r\n" +
 				                "Host: " + host +
 				                "\r\n\r\n";
 				Stopwatch sw = new Stopwatch();
@@ -190,7 +190,7 @@ namespace Garnovo.Remote.Network
 				StreamReader reader = new StreamReader(ns);
 
 				// リクエストの送信
-				string message = "GET /iwb/test/download?size=" + size + " HTTP/1.1\r\n" +
+				string message = "GET " + Url.DOWNLOAD + "?size=" + size + " HTTP/1.1\r\n" +
 				                "Host: " + host +
 				                "\r\n\r\n";
 				writer.Write(message);
@@ -300,7 +300,7 @@ namespace Garnovo.Remote.Network
 				StreamReader reader = new StreamReader(ns);
 
 				// リクエストの送信
-				string message = "POST /iwb/test/upload HTTP/1.1\r\n" +
+				string message = "POST " + Url.UPLOAD + " HTTP/1.1\r\n" +
 					"Content-Type: application/octet-stream\r\n" +
 					"Host: " + host + "\r\n" +
 					"Content-Length: " + size + "\r\n\r\n";
