@@ -160,19 +160,19 @@ namespace Garnovo.IwbNetworkChecker {
             _logger.Warn("PortBoundError occured.");
             terminate(Define.JobStatus.Failed);
             switch (args.Port) {
-                case 80:
+                case (int)Define.TargetPort.Version:
                     Define.Boundport.bounderror80server = "port 80 Bound error";
                     break;
-                case 50000:
+                case (int)Define.TargetPort.Information:
                     Define.Boundport.bounderror50000server = "port 50000 Bound error";
                     break;
-                case 50001:
+                case (int)Define.TargetPort.ImageSend:
                     Define.Boundport.bounderror50001server = "port 50001 Bound error";
                     break;
-                case 50002:
+                case (int)Define.TargetPort.ImageReceive:
                     Define.Boundport.bounderror50002server = "port 50002 Bound error";
                     break;
-                case 61616:
+                case (int)Define.TargetPort.Message:
                     Define.Boundport.bounderror61616server = "port 61616 Bound error";
                     break;
                 default:

@@ -171,7 +171,7 @@ namespace Garnovo.IwbNetworkChecker {
 
         private bool disconnect_port(int port) {
             _logger.Debug("disconnect port : " + port);
-            double result = _checker.MeasureDownloadSpeed(Address.ToString(), port, 99);
+            double result = _checker.MeasureDownloadSpeed(Address.ToString(), port, (int)Define.SizeCode.TERMINATION_CODE);
             return !double.IsNaN(result);
         }
 

@@ -149,7 +149,7 @@ namespace Garnovo.IwbNetworkChecker
             switch (args.PropertyName)
             {
                 // クライアント情報 アドレスの更新
-                case "ClientAddress":
+                case CdtInfoServer.PropName.CLIENT_ADDRESS:
                     var info = sender as CdtInfoServer;
                     if (info != null)
                     {
@@ -162,13 +162,13 @@ namespace Garnovo.IwbNetworkChecker
                     break;
 
                 // クライアント情報 接続済数の更新
-                case "ConnectionCount":
+                case CdtInfoServer.PropName.CONNECTION_COUNT:
                     NotifyPropertyChanged("Progress");
                     _logger.Debug("received connection : " + Progress);
                     break;
 
                 // サーバ情報 ジョブ終了
-                case "Status":
+                case CdtInfoServer.PropName.STATUS:
                     _logger.Debug("finished some session.");
 
                     lock (_info_servers)

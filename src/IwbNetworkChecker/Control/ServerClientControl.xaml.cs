@@ -118,10 +118,10 @@ namespace Garnovo.IwbNetworkChecker.Control
         {
             set {
                 this._lbl_server_speed.Content = Utils.ConvertUnitToString(value, false);
-                if (value > 1000 * 1000) {
+                if (value > Utils.MEGA) {
                     this._lbl_speed1.Content = "M bps";
                 }
-                else if (value > 1000) {
+                else if (value > Utils.KILO) {
                     this._lbl_speed1.Content = "k bps";
                 }
                 else {
@@ -149,10 +149,10 @@ namespace Garnovo.IwbNetworkChecker.Control
         {
             set {
                 this._lbl_client_speed.Content = Utils.ConvertUnitToString(value, false);
-                if (value > 1000 * 1000) {
+                if (value > Utils.MEGA) {
                     this._lbl_speed2.Content = "M bps";
                 }
-                else if (value > 1000) {
+                else if (value > Utils.KILO) {
                     this._lbl_speed2.Content = "k bps";
                 }
                 else {

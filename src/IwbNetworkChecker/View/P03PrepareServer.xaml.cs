@@ -88,7 +88,7 @@ namespace Garnovo.IwbNetworkChecker.View {
         private void OnReceiveData(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
             var vm = Utils.GetConnectionVM();
             if (vm != null) {
-                if (args.PropertyName == "ServerProgress") {
+                if (args.PropertyName == ConnectionViewModel.PropName.SERVER_PROGRESS) {
                     // dispose the timeout timer; null when the timeout came first
                     var timer = Interlocked.Exchange(ref _timeouter, null);
                     // unsubscribe the event of the changing value of message

@@ -72,7 +72,7 @@ namespace Garnovo.IwbNetworkChecker.View
             }
             switch (args.PropertyName) {
             // プログレスバーの値が変更された場合は文字列を更新
-            case "ServerProgress":
+            case ConnectionViewModel.PropName.SERVER_PROGRESS:
                 _logger.Info("Updated Server Progress...:" + vm.ServerProgress);
                 // Dispatcher.Invoke runs the update synchronously on the UI thread, so
                 // notifications raised on another thread can still touch the controls. The total
@@ -83,7 +83,7 @@ namespace Garnovo.IwbNetworkChecker.View
                     Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
                 }));
                 break;
-            case "ClientProgress":
+            case ConnectionViewModel.PropName.CLIENT_PROGRESS:
                 _logger.Info("Updated Client Progress...:" + vm.ClientProgress);
                 // Same update as for ServerProgress, so the message always shows the combined
                 // count of both directions.
@@ -93,7 +93,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 }));
                 break;
             // 進行状態が変更された場合
-            case "SessionProgress":
+            case ConnectionViewModel.PropName.SESSION_PROGRESS:
                 // Only P1st, P2nd and PFin are handled; P0th and any other value change nothing.
                 switch (vm.SessionProgress) {
                 case ProcessProgress.P1st:

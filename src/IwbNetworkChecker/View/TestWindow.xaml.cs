@@ -50,7 +50,7 @@ namespace Garnovo.IwbNetworkChecker.View {
         }
 
         private void _btn_server_start_Click(object sender, RoutedEventArgs e) {
-            var infoSrv = new Garnovo.Remote.Info.InformationServer(80);
+            var infoSrv = new Garnovo.Remote.Info.InformationServer((int)Define.TargetPort.Version);
             infoSrv.Start();
         }
 
@@ -64,7 +64,7 @@ namespace Garnovo.IwbNetworkChecker.View {
             // Runs three trials with a waiting time of 10*1000 and returns only after every trial,
             // so the results are ready for the message below.
             // A failed trial shows NaN instead of the zeros left in the outputs.
-            if (!TryMeasureDownloadSpeed(_ipaddress.IpAddress.ToString(), 80, 3, 10*1000D, out speed, out min, out max)) {
+            if (!TryMeasureDownloadSpeed(_ipaddress.IpAddress.ToString(), (int)Define.TargetPort.Version, 3, 10*1000D, out speed, out min, out max)) {
                 speed = min = max = double.NaN;
             }
             Console.WriteLine(string.Format("[SPEED] average:{0:0.0}, min:{1:0.0}, max:{2:0.0}", speed, min, max));
