@@ -182,7 +182,7 @@ namespace Garnovo.IwbNetworkChecker {
 
         private void stop_timer() {
             lock (_timer_lock) {
-                if (_timeouter != null && _timeouter != null) {
+                if (_timeouter != null) {
                     _timeouter.Dispose();
                     _timeouter = null;
                 }

@@ -65,7 +65,7 @@ namespace Garnovo.IwbNetworkChecker
 
             foreach (var info in _info_servers)
             {
-                info.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnPropertyChangedHandler);
+                info.PropertyChanged += OnPropertyChangedHandler;
                 info.Start();
             }
 

@@ -226,8 +226,7 @@ namespace Garnovo.IwbNetworkChecker
             }
             else if (target > (Utils.MEGA))
             {
-                double d = (target / MEGA);
-                speed = d.ToString("0.0");
+                speed = (target / MEGA).ToString("0.0");
                 if (prefix_flag)
                 {
                     speed += "M";
@@ -257,8 +256,7 @@ namespace Garnovo.IwbNetworkChecker
             string data;
             if (target > (Utils.MEGA))
             {
-                double d = target / MEGA;
-                data = d.ToString("0M");
+                data = (target / MEGA).ToString("0M");
             }
             else if (target > (Utils.KILO))
             {

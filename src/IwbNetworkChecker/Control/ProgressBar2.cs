@@ -64,11 +64,9 @@ namespace Garnovo.IwbNetworkChecker.Control
 
       // Column
       DoubleAnimationUsingKeyFrames column = this._storyBoard.Children[0] as DoubleAnimationUsingKeyFrames;
-      column.
-          KeyFrames.
-          Clear();
+      column.KeyFrames.Clear();
       // The result is truncated to a whole frame: progress 3 of 10 with FrameNum 20 gives track 6.
-      UInt32 track = (UInt32)(this.CurrentProgress * this.FrameNum / this.CountMax);
+      UInt32 track = this.CurrentProgress * this.FrameNum / this.CountMax;
       for (UInt32 i = 0; i < 3; i++) {
         DiscreteDoubleKeyFrame frame = new DiscreteDoubleKeyFrame();
         // The offsets are negative multiples of FrameHeight for track, track+1 and track+2,
@@ -76,9 +74,7 @@ namespace Garnovo.IwbNetworkChecker.Control
         frame.Value = -this.FrameHeight * ((track + i < this.FrameNum) ? (track + i) : this.FrameNum);
         // Key times are i times 5,000,000 ticks, which gives 0, 0.5 and 1 second.
         frame.KeyTime = KeyTime.FromTimeSpan(new TimeSpan(1000000 * i * 5));
-        column.
-            KeyFrames.
-            Add(frame);
+        column.KeyFrames.Add(frame);
       }
     }
   }

@@ -139,12 +139,10 @@ namespace Garnovo.IwbNetworkChecker.View
 		{
 			switch (this.ViewStatus) {
 				case ViewMode.Information:
-					BitmapImage image2 = new BitmapImage(new Uri("/IwbNetworkChecker;component/Images/img_031.png", UriKind.Relative));
-					this._bmp_header.Source = image2;
+					this._bmp_header.Source = new BitmapImage(new Uri("/IwbNetworkChecker;component/Images/img_031.png", UriKind.Relative));
 					break;
 				case ViewMode.Error:
-					BitmapImage image3 = new BitmapImage(new Uri("/IwbNetworkChecker;component/Images/img_032.png", UriKind.Relative));
-					this._bmp_header.Source = image3;
+					this._bmp_header.Source = new BitmapImage(new Uri("/IwbNetworkChecker;component/Images/img_032.png", UriKind.Relative));
 					break;
 			}
 			switch (this.ButtonStatus) {

@@ -18,11 +18,11 @@ namespace Garnovo.IwbNetworkChecker.View
         private void OnLoaded(object sender, RoutedEventArgs e) {
             _logger.Info("displayed Page01.");
             Utils.ChangeFooterButton(Define.PageType.Information);
-            Utils.GetNextButton().Click += new RoutedEventHandler(OnNextButton);
+            Utils.GetNextButton().Click += OnNextButton;
         }
 
         private void OnNextButton(object sender, RoutedEventArgs e) {
-            Utils.GetNextButton().Click -= new RoutedEventHandler(OnNextButton);
+            Utils.GetNextButton().Click -= OnNextButton;
             this.NavigationService.Navigate(new P02Select());
         }
     }

@@ -211,13 +211,13 @@ namespace Garnovo.Remote.Network
 				if (length > 0)
 				{
 					char[] buf = new char[1000];
-					int recieved = (int)length;
-					while (recieved > 0)
+					int remaining = length;
+					while (remaining > 0)
 					{
-						int readed = reader.Read(buf, 0, Math.Min(buf.Length, recieved));
+						int readed = reader.Read(buf, 0, Math.Min(buf.Length, remaining));
 						if (readed == 0)
 							throw new IOException("cannot read data from stream");
-						recieved -= readed;
+						remaining -= readed;
 					}
 				}
 				sw.Stop();
@@ -323,14 +323,14 @@ namespace Garnovo.Remote.Network
 				double speed = double.NaN;
 				if (length > 0) {
 					char[] buf = new char[1000];
-					int recieved = (int)length;
+					int remaining = length;
 					StringBuilder sb = new StringBuilder();
-					while (recieved > 0) {
-						int readed = reader.Read(buf, 0, Math.Min(buf.Length, recieved));
+					while (remaining > 0) {
+						int readed = reader.Read(buf, 0, Math.Min(buf.Length, remaining));
 						if (readed == 0)
 							throw new IOException("cannot read data from stream");
 						sb.Append(buf, 0, readed);
-						recieved -= readed;
+						remaining -= readed;
 					}
 					speed = double.Parse(sb.ToString());
 				}
