@@ -74,7 +74,7 @@ namespace Garnovo.IwbNetworkChecker
                     break;
             }
         }
-        public static void ForceSyncViewModelWithContorl(ServerClientControl ctrl)
+        public static void ForceSyncViewModelWithControl(ServerClientControl ctrl)
         {
             ConnectionViewModel con = GetConnectionVM();
             if (con != null && ctrl != null)

@@ -50,8 +50,8 @@ namespace Garnovo.IwbNetworkChecker.Control
         /// The address properties are registered under the same names as the CLR properties; their
         /// callbacks write the new address into the matching label as text.
         /// </summary>
-        private static readonly DependencyProperty ServerIpAddressProperty = DependencyProperty.Register("ServerAddress", typeof(IPAddress), typeof(ServerClientControl), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnServerAddressChanged)));
-        private static readonly DependencyProperty ClientIpAddressProperty = DependencyProperty.Register("ClientAddress", typeof(IPAddress), typeof(ServerClientControl), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnClientAddressChanged)));
+        private static readonly DependencyProperty ServerAddressProperty = DependencyProperty.Register("ServerAddress", typeof(IPAddress), typeof(ServerClientControl), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnServerAddressChanged)));
+        private static readonly DependencyProperty ClientAddressProperty = DependencyProperty.Register("ClientAddress", typeof(IPAddress), typeof(ServerClientControl), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnClientAddressChanged)));
 
         /// <summary>
         /// Write-only: sets the server-to-client bar's limit first, then records the same value in

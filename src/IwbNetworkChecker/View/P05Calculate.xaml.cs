@@ -46,7 +46,7 @@ namespace Garnovo.IwbNetworkChecker.View
 
             // Runs before the two calls below, which read the control's StartRole and Status to
             // choose its layout and which bar to run.
-            Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+            Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
 
             // 画面状態の設定
             this._ctrl_sandc.SetControlStatus();
@@ -80,7 +80,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 // progress 50 and client progress 10, the message receives 60 and 100.
                 Application.Current.Dispatcher.Invoke((Action)(() => {
                     this._main_message.Text = String.Format(StringTable.STR_LBL_05_001, vm.ServerProgress + vm.ClientProgress, vm.ProgressMax * 2);
-                    Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+                    Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
                 }));
                 break;
             case ConnectionViewModel.PropName.CLIENT_PROGRESS:
@@ -89,7 +89,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 // count of both directions.
                 Application.Current.Dispatcher.Invoke((Action)(() => {
                     this._main_message.Text = String.Format(StringTable.STR_LBL_05_001, vm.ServerProgress + vm.ClientProgress, vm.ProgressMax * 2);
-                    Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+                    Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
                 }));
                 break;
             // 進行状態が変更された場合
@@ -99,7 +99,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 case ProcessProgress.P1st:
                     Application.Current.Dispatcher.Invoke((Action)(() => {
                         _logger.Info("Update control for P1st...");
-                        Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+                        Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
                         // The footer shows Running1 in phase one and Running2 in phase two, while
                         // the control is relaid out and its bars restarted for the new phase.
                         Utils.ChangeFooterButton(PageType.Running1);
@@ -112,7 +112,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 case ProcessProgress.P2nd:
                     Application.Current.Dispatcher.Invoke((Action)(() => {
                         _logger.Info("Update control for P2nd...");
-                        Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+                        Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
                         Utils.ChangeFooterButton(PageType.Running2);
                         if (this._ctrl_sandc != null) {
                             this._ctrl_sandc.SetControlStatus();
@@ -123,7 +123,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 case ProcessProgress.PFin:
                     Application.Current.Dispatcher.Invoke((Action)(() => {
                         _logger.Info("Update control for finish...");
-                        Utils.ForceSyncViewModelWithContorl(this._ctrl_sandc);
+                        Utils.ForceSyncViewModelWithControl(this._ctrl_sandc);
                         // On finish the control is synced once more, then the page moves on to the
                         // result page, which is constructed with null.
                         NavigationService.Navigate(new P06Result(null));

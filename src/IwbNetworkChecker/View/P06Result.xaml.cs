@@ -50,7 +50,7 @@ namespace Garnovo.IwbNetworkChecker.View
         {
             _logger.Info("displayed Page06");
             Utils.ChangeFooterButton(PageType.Result);
-            Utils.ForceSyncViewModelWithContorl(_sc_control);
+            Utils.ForceSyncViewModelWithControl(_sc_control);
             _sc_control.SetControlStatus();
             set_control_for_result();
             Button save = Utils.GetSaveReportButton();
@@ -124,7 +124,7 @@ namespace Garnovo.IwbNetworkChecker.View
                 {
                     IwbMessageBox msg = new IwbMessageBox(
                         view_mode: IwbMessageBox.ViewMode.Error,
-                        buttun_mode: IwbMessageBox.ButtonMode.OK,
+                        button_mode: IwbMessageBox.ButtonMode.OK,
                         title: StringTable.STR_LBL_10_905,
                         message: ex.Message);
                     msg.Owner = Application.Current.MainWindow;

@@ -108,23 +108,23 @@ namespace Garnovo.IwbNetworkChecker.View
 		/// コンストラクタ
 		/// </summary>
 		/// <param name="view_mode">Information or Error</param>
-		/// <param name="buttun_mode">OK or Cancel</param>
-		public IwbMessageBox(ViewMode view_mode, ButtonMode buttun_mode) :
+		/// <param name="button_mode">OK or Cancel</param>
+		public IwbMessageBox(ViewMode view_mode, ButtonMode button_mode) :
 			this()
 		{
 			this.ViewStatus = view_mode;
-			this.ButtonStatus = buttun_mode;
+			this.ButtonStatus = button_mode;
 		}
 
 		/// <summary>
 		/// コンストラクタ
 		/// </summary>
 		/// <param name="view_mode">Information or Error</param>
-		/// <param name="buttun_mode">OK or Cancel</param>
+		/// <param name="button_mode">OK or Cancel</param>
 		/// <param name="title">タイトル</param>
 		/// <param name="message">メッセージ</param>
-		public IwbMessageBox(ViewMode view_mode, ButtonMode buttun_mode, string title, string message) :
-			this(view_mode, buttun_mode)
+		public IwbMessageBox(ViewMode view_mode, ButtonMode button_mode, string title, string message) :
+			this(view_mode, button_mode)
 		{
 			this.MessageTitle = title;
 			this.Message = message;
